@@ -17,6 +17,8 @@ namespace Lanvinex.Extensions {
                     __return__ += (string.IsNullOrEmpty(__return__) ? string.Empty : " ") + parts[i];
                     __return__ += parts[i].Contains(".") && StringExtensions.IsNumber(parts[i].Replace(".", string.Empty)) ? "M" : string.Empty;
                 }
+
+                exp = __return__;
             }
 
             return exp;
@@ -28,6 +30,7 @@ namespace Lanvinex.Extensions {
 
             exp = exp.Replace(',', '.');
             exp = exp.Replace(" . ", ".");
+            exp = exp.ToSingleSpaces();
 
             string[] parts = exp.ToSingleSpaces().Split(' ');
 
@@ -88,7 +91,7 @@ namespace Lanvinex.Extensions {
                 System.CodeDom.Compiler.CodeDomProvider provider = System.CodeDom.Compiler.CodeDomProvider.CreateProvider("C#");
                 System.CodeDom.Compiler.CompilerParameters params2 = new System.CodeDom.Compiler.CompilerParameters();
 
-                params2.ReferencedAssemblies.Add("system.dll");
+                params2.ReferencedAssemblies.Add("System.dll");
                 params2.CompilerOptions = "/t:library";
                 params2.GenerateInMemory = true;
 
@@ -136,7 +139,7 @@ namespace Lanvinex.Extensions {
 
                 if (typeof(int) == obj.GetType()) {
                     TimeSpan ts = new TimeSpan(0, 0, Convert.ToInt32(obj));
-                    value = String.Format("{0}:{1}:{2}", ts.Hours, ts.Minutes, ts.Seconds);
+                    value = String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
 
                 } else {
                     string v = obj.ToString();

@@ -1,0 +1,8 @@
+namespace Lanvinex.Extensions
+{
+    public enum DecimalExtenseType
+    {
+        Number,
+        Money
+    }
+}
