@@ -1,7 +1,6 @@
 using System.Net.Mail;
 using System.Web;
 using Lanvinex.Utils.Mail;
-using Lanvinex.Utils.Criptography;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Gmail.v1;
 using Google.Apis.Util.Store;

@@ -5,7 +5,6 @@ using System.Web;
 using Lanvinex.Utils;
 using Lanvinex.Utils.Web;
 using Lanvinex.Utils.Mail;
-using Lanvinex.Utils.Criptography;
 using static System.Environment;
 
 namespace Lanvinex.WebServices.Apis.UpgradeCustom {
@@ -142,14 +141,14 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
 
         private void BuildEmailAddress(string emails, JDoc jsonDoc, ref JObject emailsObject) {
             if (emailsObject != null && !string.IsNullOrWhiteSpace(emails)) {
-                JObject emailArray = new JObject("", false);
                 foreach (var em in emails.Split(',')) {
+                    JObject emailArray = new JObject("", false);
                     JObject emailAddr = new JObject("emailAddress", false);
                     JElement jsAddr = new JElement("address", em);
                     jsonDoc.AddElement(emailAddr, jsAddr);
                     jsonDoc.AddObject(emailArray, emailAddr);
+                    jsonDoc.AddObject(emailsObject, emailArray);
                 }
-                jsonDoc.AddObject(emailsObject, emailArray);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
                     msg.AddBcc(remetente);
                 }
 
-                var envio = new global::SendGrid.SendGridClient(apiKey);
+                var envio = new global::SendGrid.SendGridClient(apiKey, Environment.GetEnvironmentVariable("SENDGRID_HOST"));
 
                 if (!string.IsNullOrWhiteSpace(anexos)) {
                     foreach (var file in anexos.Split(',')) {
