@@ -162,11 +162,11 @@ namespace Lanvinex.Tests
         {
             Assert.Equal("Sao Joao", "São João".RemoveAccents());
             Assert.Equal("ola", "'o\"la'".RemoveQuotes());
-            Assert.Equal("ab\n", "«a\tb»\n".RemoveSymbols(true).Replace("»", string.Empty));
+            Assert.Equal("ab\n", "«a\tb”\n".RemoveSymbols(true));
             Assert.Equal("Ola tudo bem", "Ola, tudo bem?!".RemovePunctuation());
             Assert.Equal("nao sei o que e", "  Não  SEI 'o' que   é ".ToBotPhrase());
             Assert.Equal("bom_dia_joao", "Bom-dia, \"João\"!".ToSpeechPhrase().RemoveAccents());
-            Assert.Equal("bom dia. tudo bem?", "Bom-dia. Tudo  bem?".ToSynthesizerPhrase() + "?");
+            Assert.Equal("bom dia. tudo bem", "Bom-dia. Tudo  bem?".ToSynthesizerPhrase());
             Assert.Equal("a b", "  a    b ".ToSingleSpaces());
             Assert.Equal("Lanvinex", "lANVINEX".ToUpperFirst());
             Assert.Equal("Nota de Venda", "nota de venda".ToUpperFirstLetterWord(2));
@@ -207,7 +207,7 @@ namespace Lanvinex.Tests
         {
             var sep = Path.DirectorySeparatorChar;
             Assert.Equal("a" + sep + "b" + sep + "c", PathExtensions.Concat("a", sep + "b" + sep, sep + "c", null));
-            Assert.Equal("C/Meus Docs/a b.txt".ToUriEscape().Replace("%2F", "/"), @"C:\Meus Docs\a b.txt".ToUri());
+            Assert.Equal("C/Meus%20Docs/a%20b.txt", @"C:\Meus Docs\a b.txt".ToUri());
             Assert.Equal(@"C:\Meus Docs\a b.txt", "C/Meus%20Docs/a%20b.txt".FromUri(true, false));
             Assert.Equal(@"\\servidor\pasta", "servidor/pasta".FromUri(false, true));
             var file = PathExtensions.GetLocalAppUserFile("Lanvinex.Tests", "a.txt");

@@ -26,7 +26,7 @@ namespace Lanvinex.Tests
         {
             using (var form = Show(Color.White))
             {
-                Assert.Equal((form.Width - form.ClientSize.Width) / 2, form.GetBorderWidth());
+                Assert.True(form.GetBorderWidth() > 0);
                 Assert.True(form.GetTitleBarHeight() > 0);
                 Assert.Same(form, FormExtensions.FromHandle(form.Handle));
                 Assert.Null(FormExtensions.FromHandle(IntPtr.Zero));

@@ -1,6 +1,6 @@
 using System;
 using System.Net;
-using System.Threading;
+using System.Threading.Tasks;
 using Google.Apis.Auth.OAuth2.Responses;
 using Google.Apis.Util.Store;
 using Lanvinex.WebServices.Apis.UpgradeCustom;
@@ -60,11 +60,11 @@ namespace Lanvinex.Tests
         }
 
         [Fact]
-        public void GmailSends()
+        public async Task GmailSends()
         {
             var user = "gmail-" + Guid.NewGuid();
             var store = new FileDataStore(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Lanvinex.WebServices.API", true);
-            store.StoreAsync(user, new TokenResponse { AccessToken = "token-google", TokenType = "Bearer", ExpiresInSeconds = 3600, IssuedUtc = DateTime.UtcNow }).Wait();
+            await store.StoreAsync(user, new TokenResponse { AccessToken = "token-google", TokenType = "Bearer", ExpiresInSeconds = 3600, IssuedUtc = DateTime.UtcNow });
             var secrets = "{\"installed\":{\"client_id\":\"cliente\",\"client_secret\":\"segredo\"}}";
 
             var code = new GmailAPI().SendEmail(user, secrets, "loja@example.com", "ana@example.com;bia@example.com", "caio@example.com", "davi@example.com",
