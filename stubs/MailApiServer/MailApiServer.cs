@@ -85,7 +85,7 @@ namespace MailApiServer {
                     status = bearer == string.Empty ? 401 : Accept(ReadSendGrid(JObject.Parse(body))) ? 202 : 400;
                 } else if (request.HttpMethod == "POST" && path.StartsWith("/gmail/v1/users/") && path.EndsWith("/messages/send")) {
                     status = bearer == string.Empty ? 401 : Accept(ReadGmail((string)JObject.Parse(body)["raw"])) ? 200 : 400;
-                    answer = status == 200 ? JsonConvert.SerializeObject(new { id = NewToken(), labelIds = new[] { "SENT" } }) : answer;
+                    answer = status == 200 ? JsonConvert.SerializeObject(new { id = NewToken() }) : answer;
                 } else if (request.HttpMethod == "POST" && path == "/token") {
                     answer = IssueToken(HttpUtility.ParseQueryString(body));
                     status = answer == null ? 400 : 200;
@@ -122,18 +122,18 @@ namespace MailApiServer {
             return true;
         }
 
-        private static List<string> Emails(JToken list, string address) => list == null ? new List<string>() : list.Select(e => (string)e.SelectToken(address)).ToList();
+        private static List<string> Values(JToken list, string path) => list == null ? new List<string>() : list.Select(e => (string)e.SelectToken(path)).ToList();
 
         private static ReceivedMessage ReadSendGrid(JObject json) {
             var message = new ReceivedMessage { Service = "sendgrid", From = (string)json.SelectToken("from.email"), Subject = (string)json["subject"] };
             foreach (JToken personalization in json["personalizations"] ?? new JArray()) {
-                message.To.AddRange(Emails(personalization["to"], "email"));
-                message.Cc.AddRange(Emails(personalization["cc"], "email"));
-                message.Bcc.AddRange(Emails(personalization["bcc"], "email"));
+                message.To.AddRange(Values(personalization["to"], "email"));
+                message.Cc.AddRange(Values(personalization["cc"], "email"));
+                message.Bcc.AddRange(Values(personalization["bcc"], "email"));
                 message.Subject = (string)personalization["subject"] ?? message.Subject;
             }
             message.Content = (string)json["content"]?.LastOrDefault()?["value"];
-            message.Attachments = Emails(json["attachments"], "filename");
+            message.Attachments = Values(json["attachments"], "filename");
             return message;
         }
 
@@ -155,12 +155,12 @@ namespace MailApiServer {
         private ReceivedMessage ReadGraph(JToken json) => new ReceivedMessage {
             Service = "graph",
             From = mailbox,
-            To = Emails(json["toRecipients"], "emailAddress.address"),
-            Cc = Emails(json["ccRecipients"], "emailAddress.address"),
-            Bcc = Emails(json["bccRecipients"], "emailAddress.address"),
+            To = Values(json["toRecipients"], "emailAddress.address"),
+            Cc = Values(json["ccRecipients"], "emailAddress.address"),
+            Bcc = Values(json["bccRecipients"], "emailAddress.address"),
             Subject = (string)json["subject"],
             Content = (string)json.SelectToken("body.content"),
-            Attachments = Emails(json["attachments"], "name")
+            Attachments = Values(json["attachments"], "name")
         };
 
         private string IssueToken(System.Collections.Specialized.NameValueCollection form) {
