@@ -49,6 +49,12 @@ namespace Lanvinex.Tests
             Assert.Equal((12, 34), (i, d));
             Assert.Equal((12, 3.4m), (fi, fd));
             Assert.Equal((123456789L, 25L), (li, ld));
+            5.25m.ToIntParts(out i, out d);
+            7.5m.ToIntFractParts(out fi, out fd);
+            9.5m.ToLongParts(out li, out ld);
+            Assert.Equal((5, 25), (i, d));
+            Assert.Equal((7, 0.5m), (fi, fd));
+            Assert.Equal((9L, 5L), (li, ld));
             Assert.Equal("1234.5", 1234.5m.ToJSonEncoding());
         }
 
@@ -60,6 +66,7 @@ namespace Lanvinex.Tests
             Assert.Equal(20, ObjectExtensions.FromEvalExpression("200 * 10%"));
             Assert.Equal(0.5m, ObjectExtensions.FromEvalExpression("5 * 10%"));
             Assert.Equal(0.3m, ObjectExtensions.FromEvalExpression("0,1 + 0,2"));
+            Assert.Equal(4.225m, ObjectExtensions.FromEvalExpression("2,5 + 3% + 1,5 + 10%"));
             Assert.Equal(14, ObjectExtensions.FromEvalExpression("2 + 3 * 4"));
             Assert.Null(ObjectExtensions.FromEvalExpression("System.IO.File.Delete(\"x\")"));
 

@@ -46,6 +46,7 @@ namespace Lanvinex.Tests
         public void Keys()
         {
             Assert.Equal("a", System.Windows.Forms.Keys.A.ToSendKey());
+            Assert.Equal("7", System.Windows.Forms.Keys.D7.ToSendKey());
             Assert.Equal("{ENTER}", System.Windows.Forms.Keys.Return.ToSendKey());
             Assert.Equal("+^%{F5}", System.Windows.Forms.Keys.F5.ToSendKey(true, true, true));
             Assert.Equal("^", System.Windows.Forms.Keys.ControlKey.ToSendKey());
@@ -58,9 +59,10 @@ namespace Lanvinex.Tests
                 box.Focus();
                 SendKeysExtensions.SendWait(System.Windows.Forms.Keys.A);
                 SendKeysExtensions.SendWait(System.Windows.Forms.Keys.B, true, false, false);
+                SendKeysExtensions.SendWait(System.Windows.Forms.Keys.D7);
                 SendKeysExtensions.Send(System.Windows.Forms.Keys.C);
                 Application.DoEvents();
-                Assert.Equal("aBc", box.Text);
+                Assert.Equal("aB7c", box.Text);
             }
         }
 

@@ -20,16 +20,16 @@ namespace Lanvinex.Extensions
         {
             int maxLength = 8;
             var str = value.ToString().Split(',');
-            partInteger = str[0].Length > 1 ? Convert.ToInt32(str[0].Substring(0, str[0].Length < maxLength ? str[0].Length : maxLength)) : 0;
-            partDecimal = str[1].Length > 1 ? Convert.ToInt32(str[1].Substring(0, str[1].Length < maxLength ? str[1].Length : maxLength)) : 0;
+            partInteger = str[0].Length > 0 ? Convert.ToInt32(str[0].Substring(0, str[0].Length < maxLength ? str[0].Length : maxLength)) : 0;
+            partDecimal = str[1].Length > 0 ? Convert.ToInt32(str[1].Substring(0, str[1].Length < maxLength ? str[1].Length : maxLength)) : 0;
         }
 
         public static void ToLongParts(this decimal value, out long partInteger, out long partDecimal)
         {
             int maxLength = 16;
             var str = value.ToString().Split(',');
-            partInteger = str[0].Length > 1 ? Convert.ToInt64(str[0].Substring(0, str[0].Length < maxLength ? str[0].Length : maxLength)) : 0;
-            partDecimal = str[1].Length > 1 ? Convert.ToInt64(str[1].Substring(0, str[1].Length < maxLength ? str[1].Length : maxLength)) : 0;
+            partInteger = str[0].Length > 0 ? Convert.ToInt64(str[0].Substring(0, str[0].Length < maxLength ? str[0].Length : maxLength)) : 0;
+            partDecimal = str[1].Length > 0 ? Convert.ToInt64(str[1].Substring(0, str[1].Length < maxLength ? str[1].Length : maxLength)) : 0;
         }
 
         public static string ToExtense(this decimal valor)

@@ -53,7 +53,7 @@ namespace Lanvinex.Extensions {
 
                     exp = exp.Replace(parts[i - 3] + " " + op + " " + parts[i - 1] + " %", result.ToString());
 
-                    return ParseExpressionParts(ParseDecimalNumbers(exp));
+                    return ParseExpressionParts(exp);
                 }
             }
 

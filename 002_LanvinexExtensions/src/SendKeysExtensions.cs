@@ -39,7 +39,7 @@ namespace Lanvinex.Extensions
 
             if (((int)key).Between(48, 90))
             {
-                keyName = key.ToString().ToLower();
+                keyName = ((char)key).ToString().ToLower();
             }
             else
             {
