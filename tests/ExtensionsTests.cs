@@ -47,7 +47,7 @@ namespace Lanvinex.Tests
             12.34m.ToIntFractParts(out int fi, out decimal fd);
             123456789.25m.ToLongParts(out long li, out long ld);
             Assert.Equal((12, 34), (i, d));
-            Assert.Equal((12, 3.4m), (fi, fd));
+            Assert.Equal((12, 0.34m), (fi, fd));
             Assert.Equal((123456789L, 25L), (li, ld));
             5.25m.ToIntParts(out i, out d);
             7.5m.ToIntFractParts(out fi, out fd);

@@ -13,7 +13,7 @@ namespace Lanvinex.Extensions
         {
             int pd;
             value.ToIntParts(out partInteger, out pd);
-            partDecimal = (decimal)pd / 10;
+            partDecimal = value - partInteger;
         }
 
         public static void ToIntParts(this decimal value, out int partInteger, out int partDecimal)
