@@ -29,6 +29,10 @@ namespace Lanvinex.Tests
             Assert.Equal("menos dois reais e cinquenta centavos negativo", (-2.5m).ToExtense(DecimalExtenseType.Money, "menos", "negativo"));
             Assert.Equal("dez reais negativo", (-10m).ToExtense(DecimalExtenseType.Money, "negativo"));
             Assert.Equal(3m.ToExtense(), 3m.ToExtense(DecimalExtenseType.Number));
+            Assert.Equal("um mil e duzentos e trinta e quatro", 1234.ToExtense());
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            Assert.Equal("um real e um centavo", 1.01m.ToExtense(DecimalExtenseType.Money));
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
         }
 
         [Theory]
@@ -56,6 +60,13 @@ namespace Lanvinex.Tests
             Assert.Equal((7, 0.5m), (fi, fd));
             Assert.Equal((9L, 5L), (li, ld));
             Assert.Equal("1234.5", 1234.5m.ToJSonEncoding());
+            12m.ToIntFractParts(out fi, out fd);
+            12m.ToLongParts(out li, out ld);
+            Assert.Equal((12, 0m, 12L, 0L), (fi, fd, li, ld));
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            12.34m.ToIntParts(out i, out d);
+            Assert.Equal((12, 34), (i, d));
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
         }
 
         [Fact]
@@ -69,6 +80,10 @@ namespace Lanvinex.Tests
             Assert.Equal(4.225m, ObjectExtensions.FromEvalExpression("2,5 + 3% + 1,5 + 10%"));
             Assert.Equal(14, ObjectExtensions.FromEvalExpression("2 + 3 * 4"));
             Assert.Null(ObjectExtensions.FromEvalExpression("System.IO.File.Delete(\"x\")"));
+            Assert.Null(ObjectExtensions.FromEvalExpression("10%"));
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            Assert.Equal(2.75m, ObjectExtensions.FromEvalExpression("2,5 + 10%"));
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
 
             ObjectExtensions.EvalExpression("2 *", out bool compiled, out string message, out object result);
             Assert.False(compiled);
@@ -125,9 +140,13 @@ namespace Lanvinex.Tests
             Assert.Equal(42, "42".ToInteger());
             Assert.Equal(1, "true".ToInteger());
             Assert.Equal(0, "abc".ToInteger());
+            Assert.Equal(0, ((string)null).ToInteger());
             Assert.Equal(1.5m, "1,5".ToDecimal());
             Assert.Equal(0m, "x".ToDecimal());
             Assert.Equal(1234.5m, "1,234.5".ToDecimalFromJSonEncoding());
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            Assert.Equal(1234.5m, "1,234.5".ToDecimalFromJSonEncoding());
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
             Assert.Equal(2.25, "2,25".ToDouble());
             Assert.Equal(2.5f, "2,5".ToFloat());
             Assert.Equal((short)1, "true".ToInt16());
@@ -154,8 +173,10 @@ namespace Lanvinex.Tests
             Assert.Equal("a\\\"b\\/c\\u00e7", "a\"b/c\u00e7".ToJsonEncoding(true));
             Assert.Equal("a\"b/cç", "a\\\"b\\/c\\u00e7".FromJSonEncoding(true));
             Assert.Equal("c:\\\\x", "c:\\x".ToJsonEncoding());
+            Assert.Equal("a\\\"b\\n", "a\"b\n".ToJsonEncoding());
             Assert.Equal("&lt;a href=&quot;x&quot;&gt;&amp;&apos;", "<a href=\"x\">&'".ToXmlEncoding());
             Assert.Equal("a\\'e7", "a\u00e7".ToRtfEncoding());
+            Assert.Equal("\\{\\\\b\\}", "{\\b}".ToRtfEncoding());
             Assert.Equal("a+b%26c", "a b&c".ToUrlEncoding());
             Assert.Equal("a b&c", "a+b%26c".FromUrlEncoding());
             Assert.Equal("a%20b", "a b".ToUriEscape());

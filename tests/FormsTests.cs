@@ -51,6 +51,10 @@ namespace Lanvinex.Tests
             Assert.Equal("+^%{F5}", System.Windows.Forms.Keys.F5.ToSendKey(true, true, true));
             Assert.Equal("^", System.Windows.Forms.Keys.ControlKey.ToSendKey());
             Assert.Equal(string.Empty, System.Windows.Forms.Keys.Apps.ToSendKey());
+            Assert.Equal("^a", (System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.A).ToSendKey());
+            Assert.Equal(" ", System.Windows.Forms.Keys.Space.ToSendKey());
+            Assert.Equal("5", System.Windows.Forms.Keys.NumPad5.ToSendKey());
+            Assert.Equal("%", System.Windows.Forms.Keys.Menu.ToSendKey());
 
             using (var form = Show(Color.White))
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Lanvinex.Extensions
 {
@@ -19,17 +20,17 @@ namespace Lanvinex.Extensions
         public static void ToIntParts(this decimal value, out int partInteger, out int partDecimal)
         {
             int maxLength = 8;
-            var str = value.ToString().Split(',');
+            var str = value.ToString(CultureInfo.InvariantCulture).Split('.');
             partInteger = str[0].Length > 0 ? Convert.ToInt32(str[0].Substring(0, str[0].Length < maxLength ? str[0].Length : maxLength)) : 0;
-            partDecimal = str[1].Length > 0 ? Convert.ToInt32(str[1].Substring(0, str[1].Length < maxLength ? str[1].Length : maxLength)) : 0;
+            partDecimal = str.Length > 1 ? Convert.ToInt32(str[1].Substring(0, str[1].Length < maxLength ? str[1].Length : maxLength)) : 0;
         }
 
         public static void ToLongParts(this decimal value, out long partInteger, out long partDecimal)
         {
             int maxLength = 16;
-            var str = value.ToString().Split(',');
+            var str = value.ToString(CultureInfo.InvariantCulture).Split('.');
             partInteger = str[0].Length > 0 ? Convert.ToInt64(str[0].Substring(0, str[0].Length < maxLength ? str[0].Length : maxLength)) : 0;
-            partDecimal = str[1].Length > 0 ? Convert.ToInt64(str[1].Substring(0, str[1].Length < maxLength ? str[1].Length : maxLength)) : 0;
+            partDecimal = str.Length > 1 ? Convert.ToInt64(str[1].Substring(0, str[1].Length < maxLength ? str[1].Length : maxLength)) : 0;
         }
 
         public static string ToExtense(this decimal valor)
@@ -77,12 +78,12 @@ namespace Lanvinex.Extensions
             }
             else
             {
-                string valor_string = valor.ToString("000000000000000.00");
+                string valor_string = valor.ToString("000000000000000.00", CultureInfo.InvariantCulture);
                 string extenso = "";
 
                 for (int i = 0; i <= 15; i += 3)
                 {
-                    extenso += IntExtensions.ToExtense(Convert.ToInt32(valor_string.Substring(i, 3).Replace(",", string.Empty)));
+                    extenso += IntExtensions.ToExtense(Convert.ToInt32(valor_string.Substring(i, 3).Replace(".", string.Empty)));
 
                     if (i == 0 & extenso != string.Empty)
                     {

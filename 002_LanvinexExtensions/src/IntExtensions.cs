@@ -40,6 +40,9 @@ namespace Lanvinex.Extensions
             if (valor <= 0)
                 return string.Empty;
 
+            if (valor >= 1000)
+                return ((decimal)valor).ToExtense().Trim();
+
             var saida = string.Empty;
 
             if (valor > 0 & valor < 1)

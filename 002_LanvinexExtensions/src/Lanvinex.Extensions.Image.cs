@@ -94,8 +94,8 @@ namespace Lanvinex.Extensions
         /// <param name="format">Image format</param>
         public static void CaptureWindowToFile(IntPtr handle, string filename, ImageFormat format)
         {
-            Image img = CaptureWindow(handle);
-            img.Save(filename, format);
+            using (Image img = CaptureWindow(handle))
+                img.Save(filename, format);
         }
 
         /// <summary>
@@ -105,8 +105,8 @@ namespace Lanvinex.Extensions
         /// <param name="format">Image format</param>
         public static void CaptureScreenToFile(string filename, ImageFormat format)
         {
-            Image img = CaptureScreen();
-            img.Save(filename, format);
+            using (Image img = CaptureScreen())
+                img.Save(filename, format);
         }
     }
 }

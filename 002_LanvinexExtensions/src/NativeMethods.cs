@@ -119,5 +119,8 @@ namespace Lanvinex.Extensions
 
         [DllImport("wtsapi32.dll", CharSet = CharSet.Unicode)]
         internal static extern bool WTSQuerySessionInformationW(IntPtr hServer, int sessionId, int wtsInfoClass, out IntPtr ppBuffer, out IntPtr pBytesReturned);
+
+        [DllImport("wtsapi32.dll")]
+        internal static extern void WTSFreeMemory(IntPtr pMemory);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -35,10 +36,10 @@ namespace Lanvinex.Extensions {
             string[] parts = exp.ToSingleSpaces().Split(' ');
 
             for (int i = 0; i < parts.Length; i++) {
-                if (parts[i].Equals("%")) {
-                    decimal n1 = Convert.ToDecimal(parts[i - 3].Replace('.', ','));
+                if (parts[i].Equals("%") && i >= 3) {
+                    decimal n1 = Convert.ToDecimal(parts[i - 3], CultureInfo.InvariantCulture);
                     string op = parts[i - 2];
-                    decimal n2 = Convert.ToDecimal(parts[i - 1].Replace('.', ','));
+                    decimal n2 = Convert.ToDecimal(parts[i - 1], CultureInfo.InvariantCulture);
                     decimal result = 0;
 
                     if (op.Equals("*")) {

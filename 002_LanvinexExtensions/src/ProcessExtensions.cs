@@ -26,7 +26,10 @@ namespace Lanvinex.Extensions {
             string commandLine = GetCommandLine(process);
             string processFileName = process.MainModule.ModuleName;
 
-            if (commandLine.Length > processFileName.Length) {
+            if (!commandLine.Contains(processFileName))
+                processFileName = System.IO.Path.GetFileNameWithoutExtension(processFileName);
+
+            if (commandLine.Length > processFileName.Length && commandLine.Contains(processFileName)) {
                 return commandLine.Split(processFileName)[1].Trim();
             }
 
@@ -62,7 +65,10 @@ namespace Lanvinex.Extensions {
 
                     string processFileName = process.MainModule.ModuleName;
 
-                    if (__commandLine__.Length > processFileName.Length) {
+                    if (!__commandLine__.Contains(processFileName))
+                        processFileName = System.IO.Path.GetFileNameWithoutExtension(processFileName);
+
+                    if (__commandLine__.Length > processFileName.Length && __commandLine__.Contains(processFileName)) {
                         __commandArgs__ = __commandLine__.Split(processFileName)[1].Trim();
                     }
                 }
@@ -271,7 +277,7 @@ namespace Lanvinex.Extensions {
             int tick = 0;
 
             while (true) {
-                System.Threading.Thread.Sleep(500);
+                System.Threading.Thread.Sleep(param.Sleep);
                 tick++;
 
                 Color colorAt = location.GetColorAt();
@@ -582,7 +588,9 @@ namespace Lanvinex.Extensions {
             IntPtr length;
 
             if (NativeMethods.WTSQuerySessionInformationW(hServer, process.SessionId, NativeMethods.WTS_USER_NAME, out buffer, out length)) {
-                return Marshal.PtrToStringUni(buffer);
+                string userName = Marshal.PtrToStringUni(buffer);
+                NativeMethods.WTSFreeMemory(buffer);
+                return userName;
             } else {
                 return string.Empty;
             }

@@ -37,14 +37,24 @@ namespace Lanvinex.Extensions
         {
             var keyName = string.Empty;
 
+            shift |= (key & Keys.Shift) == Keys.Shift;
+            control |= (key & Keys.Control) == Keys.Control;
+            alt |= (key & Keys.Alt) == Keys.Alt;
+            key &= Keys.KeyCode;
+
             if (((int)key).Between(48, 90))
             {
                 keyName = ((char)key).ToString().ToLower();
+            }
+            else if (((int)key).Between(96, 105))
+            {
+                keyName = ((int)key - 96).ToString();
             }
             else
             {
                 switch (key)
                 {
+                    case Keys.Space: keyName = " "; break;
                     case Keys.Back: keyName = "{BACKSPACE}"; break;
                     case Keys.Pause: keyName = "{BREAK}"; break;
                     case Keys.Capital: keyName = "{CAPSLOCK}"; break;
@@ -95,6 +105,9 @@ namespace Lanvinex.Extensions
                         keyName = string.Empty;
                         control = true;
                         break;
+                    case Keys.Menu:
+                    case Keys.LMenu:
+                    case Keys.RMenu:
                     case Keys.Alt:
                         keyName = string.Empty;
                         alt = true;

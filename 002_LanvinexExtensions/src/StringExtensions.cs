@@ -135,7 +135,7 @@ namespace Lanvinex.Extensions
             }
             catch
             {
-                if (s.ToLower() == "true")
+                if (s?.ToLower() == "true")
                     valueInt = 1;
                 return valueInt;
             }
@@ -214,7 +214,7 @@ namespace Lanvinex.Extensions
             var rgxPeriodCount = new Regex(@"[0-9]*[.][0-9]*[.][0-9]*");
             var rgxMinusCount = new Regex(@"[0-9]*[-][0-9]*[-][0-9]*");
             var rgxNegativeOrFloat = @"^([-]|[.]|[-.]|[0-9])[0-9]*[.]*[0-9]+$";
-            var rgxIntegers = @"^([-]|[0-9])[0-9]*$";
+            var rgxIntegers = @"^[-]?[0-9]+$";
             var rgxAllNumers = new Regex("(" + rgxNegativeOrFloat + ")|(" + rgxIntegers + ")");
             return
                 !(rgxExceptNumbersAndNegative.IsMatch(s))
@@ -389,8 +389,8 @@ namespace Lanvinex.Extensions
         public static string ToJsonEncoding(this string s)
         {
             return s.Replace("\\", "\\\\")
-                    .Replace("\\\"", "\\\\\"")
-                    .Replace("\\n", "\n");
+                    .Replace("\"", "\\\"")
+                    .Replace("\n", "\\n");
         }
 
         public static string FromJSonEncoding(this string json, bool unicode)
@@ -505,7 +505,7 @@ namespace Lanvinex.Extensions
             if ((CurChar >= 0) && (CurChar <= 0xFF))
             {
                 if (CurChar < 0x80)
-                    output.Append(CurChar);
+                    output.Append(CurChar.In('\\', '{', '}') ? "\\" + CurChar : CurChar.ToString());
                 else
                     output.Append(PutRtfSpecialChar(CurChar));
             }
@@ -572,7 +572,7 @@ namespace Lanvinex.Extensions
         {
             try
             {
-                return Convert.ToDecimal(s.Replace(",", string.Empty).Replace(".", ","));
+                return Convert.ToDecimal(s.Replace(",", string.Empty), CultureInfo.InvariantCulture);
             }
             catch
             {
