@@ -47,6 +47,10 @@ namespace Lanvinex.Tests
             var received = Delivered("Pedido 1", "sendgrid");
             Assert.Equal("loja@example.com", received.From);
             Assert.Equal("<p>Olá, pedido pronto</p>", received.Content);
+
+            Assert.Equal("MSG0", new Lanvinex.WebServices.Apis.UpgradeCustom.SendGrid().SendEmail("chave", "loja@example.com", "ana@example.com", null, "davi@example.com;eva@example.com",
+                "Pedido 1b", "corpo", "", "", "", false));
+            Assert.Equal(new[] { "davi@example.com", "eva@example.com", "loja@example.com" }, mail.Last("Pedido 1b").Bcc);
         }
 
         [Fact]
@@ -74,6 +78,7 @@ namespace Lanvinex.Tests
             var received = Delivered("Pedido 2", "gmail");
             Assert.Equal("loja@example.com", received.From);
             Assert.Contains("<a href=\"https://example.com\">", received.Content);
+            using (System.IO.File.Open(mail.Attachment, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None)) { }
 
             Assert.Equal("MSG6", new GmailAPI().SendEmail(user, secrets, "loja@example.com", "", "", "", "Pedido", "corpo", "", "", "", true));
             Assert.StartsWith("MSG7 ", new GmailAPI().SendEmail(user, secrets, "não é e-mail", "ana@example.com", "", "", "Pedido", "corpo", "", "", "", true));
@@ -130,6 +135,7 @@ namespace Lanvinex.Tests
             var provider = new OAuthProvider();
             var token = provider.AuthorizeToken("codigo", Credentials());
             var first = token.AccessToken;
+            var firstRefresh = token.RefreshToken;
 
             Assert.False(token.Expired);
             Assert.Equal("3600", token.ExpiresIn);
@@ -138,6 +144,7 @@ namespace Lanvinex.Tests
 
             Assert.Same(token, provider.RefreshToken(Credentials(), token));
             Assert.NotEqual(first, token.AccessToken);
+            Assert.NotEqual(firstRefresh, token.RefreshToken);
             Assert.Equal(MailServerFixture.Mailbox, provider.GetEmailAuthenticated(token, mail.BaseUrl + "v1.0/me"));
             Assert.Null(provider.GetEmailAuthenticated(new ClientToken("desconhecido", "Bearer", "3600", null), mail.BaseUrl + "v1.0/me"));
 

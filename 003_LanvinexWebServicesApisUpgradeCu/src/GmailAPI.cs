@@ -14,6 +14,7 @@ using System;
 namespace Lanvinex.WebServices.Apis.UpgradeCustom {
     public class GmailAPI {
         public string SendEmail(string codigoUsuario, string credentialsJson, string remetente, string para, string cc, string cco, string assunto, string corpo, string anexos, string arquivoHtml, string autoAssinatura, bool naoEnviarCopia) {
+            MailMessage mailMessage = null;
             try {
                 if (string.IsNullOrWhiteSpace(para)) {
                     return "MSG6";
@@ -22,22 +23,22 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
 
                 new DefaultClient().CheckSecurityProtocols();
 
-                MailMessage mailMessage = new MailMessage();
+                mailMessage = new MailMessage();
                 mailMessage.From = new MailAddress(remetente, remetente);
                 foreach (var email in para.Replace(";", ",").Split(',')) {
                     if (!string.IsNullOrEmpty(email)) {
                         mailMessage.To.Add(email.Trim());
                     }
                 }
-                if (!string.IsNullOrEmpty(cc.Trim())) {
-                    foreach (var email in cc.Split(',')) {
+                if (!string.IsNullOrEmpty(cc?.Trim())) {
+                    foreach (var email in cc.Replace(";", ",").Split(',')) {
                         if (!string.IsNullOrEmpty(email)) {
                             mailMessage.CC.Add(email.Trim());
                         }
                     }
                 }
-                if (!string.IsNullOrEmpty(cco.Trim())) {
-                    foreach (var email in cco.Split(',')) {
+                if (!string.IsNullOrEmpty(cco?.Trim())) {
+                    foreach (var email in cco.Replace(";", ",").Split(',')) {
                         if (!string.IsNullOrEmpty(email)) {
                             mailMessage.Bcc.Add(email.Trim());
                         }
@@ -96,6 +97,10 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
                 return "MSG0";
             } catch (Exception ex) {
                 return "MSG7 " + ex.Message;
+            } finally {
+                // libera os arquivos anexados (nem todo runtime os fecha em MailMessage.Dispose)
+                mailMessage?.Attachments.Dispose();
+                mailMessage?.Dispose();
             }
         }
 

@@ -141,10 +141,10 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
 
         private void BuildEmailAddress(string emails, JDoc jsonDoc, ref JObject emailsObject) {
             if (emailsObject != null && !string.IsNullOrWhiteSpace(emails)) {
-                foreach (var em in emails.Split(',')) {
+                foreach (var em in emails.Split(',', ';')) {
                     JObject emailArray = new JObject("", false);
                     JObject emailAddr = new JObject("emailAddress", false);
-                    JElement jsAddr = new JElement("address", em);
+                    JElement jsAddr = new JElement("address", em.Trim());
                     jsonDoc.AddElement(emailAddr, jsAddr);
                     jsonDoc.AddObject(emailArray, emailAddr);
                     jsonDoc.AddObject(emailsObject, emailArray);

@@ -155,6 +155,7 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
                 token.AccessToken = newToken.AccessToken;
                 token.ExpiresIn = newToken.ExpiresIn;
                 token.TokenType = newToken.TokenType;
+                token.RefreshToken = newToken.RefreshToken ?? token.RefreshToken;
                 token.CreationDate = DateTime.Now;
 
             } catch (WebException ex) {

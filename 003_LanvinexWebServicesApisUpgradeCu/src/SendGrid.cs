@@ -45,7 +45,7 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
                     msg.AddBccs(emailsCco);
                 }
 
-                if (naoEnviarCopia == false && !para.Contains(remetente) && !cc.Contains(remetente) && !cco.Contains(remetente)) {
+                if (naoEnviarCopia == false && !para.Contains(remetente) && !(cc ?? string.Empty).Contains(remetente) && !(cco ?? string.Empty).Contains(remetente)) {
                     msg.AddBcc(remetente);
                 }
 
@@ -74,7 +74,7 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
             var emailsAdress = new List<global::SendGrid.Helpers.Mail.EmailAddress>();
 
             if (!string.IsNullOrWhiteSpace(emails)) {
-                foreach (var em in emails.Split(',')) {
+                foreach (var em in emails.Split(',', ';')) {
                     if (!string.IsNullOrWhiteSpace(em)) {
                         emailsAdress.Add(new global::SendGrid.Helpers.Mail.EmailAddress(em.Trim()));
                     }
