@@ -46,15 +46,15 @@ namespace Lanvinex.Extensions
         public static string ToExtense(this decimal valor, DecimalExtenseType type, string negativePrefix, string negativeSufix)
         {
             bool negative = valor < 0;
-            var expense = ToExtense(Math.Abs(valor), type);
+            var extenso = ToExtense(Math.Abs(valor), type);
 
             if (negative)
             {
-                expense = (string.IsNullOrEmpty(negativePrefix) ? string.Empty : (negativePrefix.Trim() + " ")) + expense;
-                expense += string.IsNullOrEmpty(negativeSufix) ? string.Empty : " " + negativeSufix.Trim();
+                extenso = (string.IsNullOrEmpty(negativePrefix) ? string.Empty : (negativePrefix.Trim() + " ")) + extenso;
+                extenso += string.IsNullOrEmpty(negativeSufix) ? string.Empty : " " + negativeSufix.Trim();
             }
 
-            return expense;
+            return extenso;
         }
 
         public static string ToExtense(this decimal valor, DecimalExtenseType type, string negativeSufix)

@@ -12,14 +12,14 @@ namespace Lanvinex.Extensions {
             if (exp.Contains(".")) {
                 string[] parts = exp.Split(' ');
 
-                string __return__ = string.Empty;
+                string result = string.Empty;
 
                 for (int i = 0; i < parts.Length; i++) {
-                    __return__ += (string.IsNullOrEmpty(__return__) ? string.Empty : " ") + parts[i];
-                    __return__ += parts[i].Contains(".") && StringExtensions.IsNumber(parts[i].Replace(".", string.Empty)) ? "M" : string.Empty;
+                    result += (string.IsNullOrEmpty(result) ? string.Empty : " ") + parts[i];
+                    result += parts[i].Contains(".") && StringExtensions.IsNumber(parts[i].Replace(".", string.Empty)) ? "M" : string.Empty;
                 }
 
-                exp = __return__;
+                exp = result;
             }
 
             return exp;
@@ -90,11 +90,11 @@ namespace Lanvinex.Extensions {
         public static void EvalExpression(string codeExpression, out bool compiled, out string compilerMessage, out object result) {
             try {
                 System.CodeDom.Compiler.CodeDomProvider provider = System.CodeDom.Compiler.CodeDomProvider.CreateProvider("C#");
-                System.CodeDom.Compiler.CompilerParameters params2 = new System.CodeDom.Compiler.CompilerParameters();
+                System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
 
-                params2.ReferencedAssemblies.Add("System.dll");
-                params2.CompilerOptions = "/t:library";
-                params2.GenerateInMemory = true;
+                parameters.ReferencedAssemblies.Add("System.dll");
+                parameters.CompilerOptions = "/t:library";
+                parameters.GenerateInMemory = true;
 
                 System.Text.StringBuilder sourceCode = new StringBuilder("");
 
@@ -102,7 +102,7 @@ namespace Lanvinex.Extensions {
                 sourceCode.Append(Environment.NewLine);
                 sourceCode.Append("namespace CodeEvaler{ public class CodeEvaler{ public object EvalCode() { return " + codeExpression + "; }}}");
 
-                System.CodeDom.Compiler.CompilerResults results = provider.CompileAssemblyFromSource(params2, sourceCode.ToString());
+                System.CodeDom.Compiler.CompilerResults results = provider.CompileAssemblyFromSource(parameters, sourceCode.ToString());
 
                 if (results.Errors.Count > 0) {
                     compiled = false;

@@ -40,53 +40,53 @@ namespace Lanvinex.Extensions {
         public static string GetCommandLine(this Process process) {
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT CommandLine FROM Win32_Process WHERE ProcessId = " + process.Id))
                 using (ManagementObjectCollection objects = searcher.Get()) {
-                    string __return__ = objects.Cast<ManagementBaseObject>().SingleOrDefault()?["CommandLine"]?.ToString();
+                    string commandLine = objects.Cast<ManagementBaseObject>().SingleOrDefault()?["CommandLine"]?.ToString();
 
-                    if (!string.IsNullOrEmpty(__return__))
-                        __return__ = __return__.RemoveDupleQuotes();
+                    if (!string.IsNullOrEmpty(commandLine))
+                        commandLine = commandLine.RemoveDupleQuotes();
 
-                    return (__return__ ?? string.Empty).Trim();
+                    return (commandLine ?? string.Empty).Trim();
                 }
         }
 
 
         public static void GetCommandLineAndArgs(this Process process, out string commandLine, out string commandArgs) {
-            string __commandLine__ = string.Empty;
-            string __commandArgs__ = string.Empty;
+            string line = string.Empty;
+            string arguments = string.Empty;
 
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT CommandLine FROM Win32_Process WHERE ProcessId = " + process.Id))
                 using (ManagementObjectCollection objects = searcher.Get()) {
-                    __commandLine__ = objects.Cast<ManagementBaseObject>().SingleOrDefault()?["CommandLine"]?.ToString();
+                    line = objects.Cast<ManagementBaseObject>().SingleOrDefault()?["CommandLine"]?.ToString();
 
-                    if (!string.IsNullOrEmpty(__commandLine__))
-                        __commandLine__ = __commandLine__.RemoveDupleQuotes();
+                    if (!string.IsNullOrEmpty(line))
+                        line = line.RemoveDupleQuotes();
 
-                    __commandLine__ = (__commandLine__ ?? string.Empty).Trim();
+                    line = (line ?? string.Empty).Trim();
 
                     string processFileName = process.MainModule.ModuleName;
 
-                    if (!__commandLine__.Contains(processFileName))
+                    if (!line.Contains(processFileName))
                         processFileName = System.IO.Path.GetFileNameWithoutExtension(processFileName);
 
-                    if (__commandLine__.Length > processFileName.Length && __commandLine__.Contains(processFileName)) {
-                        __commandArgs__ = __commandLine__.Split(processFileName)[1].Trim();
+                    if (line.Length > processFileName.Length && line.Contains(processFileName)) {
+                        arguments = line.Split(processFileName)[1].Trim();
                     }
                 }
 
-            commandLine = __commandLine__;
-            commandArgs = __commandArgs__;
+            commandLine = line;
+            commandArgs = arguments;
         }
 
 
         public static Process GetParentProcess(this Process process) {
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT ParentProcessId FROM Win32_Process WHERE ProcessId = " + process.Id))
                 using (ManagementObjectCollection objects = searcher.Get()) {
-                    string __return__ = objects.Cast<ManagementBaseObject>().SingleOrDefault()?["ParentProcessId"]?.ToString();
+                    string parentId = objects.Cast<ManagementBaseObject>().SingleOrDefault()?["ParentProcessId"]?.ToString();
 
                     try {
-                        __return__ = __return__.RemoveDupleQuotes();
+                        parentId = parentId.RemoveDupleQuotes();
 
-                        return Process.GetProcessById(Convert.ToInt32(__return__));
+                        return Process.GetProcessById(Convert.ToInt32(parentId));
 
                     } catch {
                         return null;

@@ -729,7 +729,7 @@ namespace Lanvinex.Extensions
         {
             s = s.Replace("-", " ");
 
-            var spechChar = new[] { '\r', '\n', '.', ',', ';', ':' };
+            var speechChars = new[] { '\r', '\n', '.', ',', ';', ':' };
 
             var sb = new StringBuilder();
             for (var i = 0; i < s.Length; i++)
@@ -737,7 +737,7 @@ namespace Lanvinex.Extensions
                 if (char.IsLetter(s[i])
                     || char.IsNumber(s[i])
                     || s[i].Equals(' ')
-                    || s[i].In(spechChar))
+                    || s[i].In(speechChars))
                 {
                     sb.Append(s[i]);
                 }

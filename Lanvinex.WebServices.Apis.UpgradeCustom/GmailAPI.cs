@@ -64,8 +64,8 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
                 mailMessage.AlternateViews.Add(alternate);
                 if (!string.IsNullOrEmpty(anexos?.TrimEnd())) {
                     foreach (var path in anexos.Split(',')) {
-                        Attachment _attachment = new Attachment(path);
-                        mailMessage.Attachments.Add(_attachment);
+                        Attachment attachment = new Attachment(path);
+                        mailMessage.Attachments.Add(attachment);
                     }
                 }
 
