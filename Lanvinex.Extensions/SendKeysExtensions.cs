@@ -42,13 +42,13 @@ namespace Lanvinex.Extensions
             alt |= (key & Keys.Alt) == Keys.Alt;
             key &= Keys.KeyCode;
 
-            if (((int)key).Between(48, 90))
+            if (((int)key).Between((int)Keys.D0, (int)Keys.Z))
             {
                 keyName = ((char)key).ToString().ToLower();
             }
-            else if (((int)key).Between(96, 105))
+            else if (((int)key).Between((int)Keys.NumPad0, (int)Keys.NumPad9))
             {
-                keyName = ((int)key - 96).ToString();
+                keyName = (key - Keys.NumPad0).ToString();
             }
             else
             {

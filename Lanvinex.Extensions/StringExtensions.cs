@@ -7,8 +7,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 
-using E = System.Environment;
-
 namespace Lanvinex.Extensions
 {
     public static class StringExtensions
@@ -64,7 +62,7 @@ namespace Lanvinex.Extensions
 
         public static int MinorIndexOf(this string s, params string[] values)
         {
-            var result = 2147483647;//int.MaxValue   
+            var result = int.MaxValue;
 
             if (ContainsIn(s, values))
             {
@@ -700,7 +698,7 @@ namespace Lanvinex.Extensions
 
         public static string ToSpeechPhrase(this string s)
         {
-            s = s.Replace(E.NewLine, " ").Replace("-", " ");
+            s = s.Replace(Environment.NewLine, " ").Replace("-", " ");
 
             s = s.RemoveQuotes();
 
