@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 
-using Lanvinex.Extensions;
-
 namespace Lanvinex.Extensions {
     public static class ObjectExtensions {
         private static string ParseDecimalNumbers(string exp) {

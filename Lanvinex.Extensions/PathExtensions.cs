@@ -17,7 +17,7 @@ namespace Lanvinex.Extensions
             if (!System.IO.Directory.Exists(path))
                 System.IO.Directory.CreateDirectory(path);
 
-            return System.IO.Path.Combine(path, fileName);
+            return arquivo;
         }
 
 

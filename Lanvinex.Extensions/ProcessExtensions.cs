@@ -14,8 +14,6 @@ using System.Threading;
 using System.Management;
 using System.ComponentModel;
 
-using Lanvinex.Extensions;
-
 namespace Lanvinex.Extensions {
     public static class ProcessExtensions {
         [DllImport("user32.dll", EntryPoint = "GetCursorPos")]

@@ -25,7 +25,7 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
         }
 
         public static string ProcessLinks(string corpo) {
-            return corpo = Regex.Replace(corpo, @"(?<!href=\"")((http|https|ftp)\://[a-zA-Z0-9\-\.]+(\.[a-zA-Z]{2,3})?(:[a-zA-Z0-9]*)?/?([a-zA-Z0-9\-\._\?\,\'/\\\+&amp;:%\$#\=!~])*)", "<a href=\"$1\">$1</a>");
+            return Regex.Replace(corpo, @"(?<!href=\"")((http|https|ftp)\://[a-zA-Z0-9\-\.]+(\.[a-zA-Z]{2,3})?(:[a-zA-Z0-9]*)?/?([a-zA-Z0-9\-\._\?\,\'/\\\+&amp;:%\$#\=!~])*)", "<a href=\"$1\">$1</a>");
         }
 
         public static string ProcessAttachedLinks(string linkGerDoc, string textoGerDoc, string classe = "") => string.Format("<a {2} target=\"_blank\" href=\"{0} \">{1}</a>", linkGerDoc, textoGerDoc, !string.IsNullOrEmpty(classe) ? "class = \"" + classe + "\"" : string.Empty);

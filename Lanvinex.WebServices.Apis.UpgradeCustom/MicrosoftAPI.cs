@@ -18,14 +18,14 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
                 string htmlContent = string.Empty;
                 if (!string.IsNullOrWhiteSpace(arquivoHtml.Trim())) {
                     if (File.Exists(arquivoHtml)) {
-                        htmlContent = Lanvinex.WebServices.Apis.UpgradeCustom.EmailAPI.EncodeHtml(arquivoHtml);
+                        htmlContent = EmailAPI.EncodeHtml(arquivoHtml);
                     }
                     else {
                         return "MSG2";
                     }
                 }
                 else {
-                    corpo = Lanvinex.WebServices.Apis.UpgradeCustom.EmailAPI.ProcessLinks(corpo);
+                    corpo = EmailAPI.ProcessLinks(corpo);
                     htmlContent = "<pre>" + corpo + "\n\n" + autoAssinatura + "</pre>";
                 }
 
@@ -34,7 +34,6 @@ namespace Lanvinex.WebServices.Apis.UpgradeCustom {
 
                 var jdoc = new JDoc();
                 var message = new JObject("message", false);
-                var subject = new JObject("subject", false);
                 var jsonBody = new JObject("body", false);
                 var toRecipients = new JObject("toRecipients", true);
                 var ccRecipients = new JObject("ccRecipients", true);
